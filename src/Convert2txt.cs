@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Spire.Doc;
-using SharpCompress.Reader;
+using SharpCompress.Readers;
 using SharpCompress.Common;
 
 namespace Convert2txt
@@ -97,7 +97,7 @@ namespace Convert2txt
             using (Stream stream = File.OpenRead(file))
             {
                 // Entries are read forward only, in archive order, with no seeking in the stream.
-                var reader = ReaderFactory.Open(stream, Options.KeepStreamsOpen);
+                var reader = ReaderFactory.Open(stream, new ReaderOptions { LeaveStreamOpen = true });
                 while (reader.MoveToNextEntry())
                 {
                     if (!reader.Entry.IsDirectory)
@@ -112,7 +112,7 @@ namespace Convert2txt
                         {
                             continue;
                         }
-                        reader.WriteEntryToDirectory(toDir, ExtractOptions.ExtractFullPath | ExtractOptions.Overwrite);
+                        reader.WriteEntryToDirectory(toDir, new ExtractionOptions { ExtractFullPath = true, Overwrite = true });
                     }
                 }
             }
