@@ -28,11 +28,7 @@ namespace Spire.Doc
             }
             else if (extension == ".doc")
             {
-                var start = new ProcessStartInfo("catdoc") { RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 };
-                foreach (string arg in new[] { "-w", "-d", "utf-8", fileName })
-                {
-                    start.ArgumentList.Add(arg);
-                }
+                var start = new ProcessStartInfo("catdoc", new[] { "-w", "-d", "utf-8", fileName }) { RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 };
                 using (Process catdoc = Process.Start(start))
                 {
                     string output = catdoc.StandardOutput.ReadToEnd();

@@ -69,10 +69,11 @@ namespace Convert2txt.Tests
         public void FilesAreCopiedButArchivesAreNot()
         {
             Directory.CreateDirectory(Src);
-            File.WriteAllBytes(Path.Combine(Src, "image.png"), new byte[] { 137, 80, 78, 71, 0, 255 });
+            byte[] image = { 137, 80, 78, 71, 0, 255 };
+            File.WriteAllBytes(Path.Combine(Src, "image.png"), image);
             ZipFile.Open(Path.Combine(Src, "empty.zip"), ZipArchiveMode.Create).Dispose();
             Assert.Equal("OK", Run(Src, Dst));
-            Assert.Equal(new byte[] { 137, 80, 78, 71, 0, 255 }, File.ReadAllBytes(Path.Combine(Dst, "image.png")));
+            Assert.Equal(image, File.ReadAllBytes(Path.Combine(Dst, "image.png")));
             Assert.False(File.Exists(Path.Combine(Dst, "empty.zip")));
         }
 
