@@ -33,9 +33,7 @@ namespace Convert2txt
             foreach (var file in files)
             {
                 FileInfo tmp_file = new FileInfo(file);
-                // The extension match is case-sensitive, so ".ZIP" or ".Rar" is copied as an
-                // ordinary file.
-                if (imageStuffExtensions.Contains(tmp_file.Extension))
+                if (imageStuffExtensions.Contains(tmp_file.Extension, StringComparer.OrdinalIgnoreCase))
                 {
                     try
                     {
@@ -76,7 +74,7 @@ namespace Convert2txt
             Document doc = new Document();
             foreach (var file in files)
             {
-                if (officeExtensions.Contains(Path.GetExtension(file)))
+                if (officeExtensions.Contains(Path.GetExtension(file), StringComparer.OrdinalIgnoreCase))
                 {
                     doc.LoadFromFile(file);
                     // Files with the same base name, such as a.doc and a.docx, write to one a.txt,

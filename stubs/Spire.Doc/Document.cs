@@ -17,7 +17,7 @@ namespace Spire.Doc
 
         public void LoadFromFile(string fileName)
         {
-            string extension = Path.GetExtension(fileName);
+            string extension = Path.GetExtension(fileName).ToLowerInvariant();
             if (extension == ".docx")
             {
                 using (WordprocessingDocument word = WordprocessingDocument.Open(fileName, false))

@@ -104,9 +104,9 @@ namespace Convert2txt.Tests
             WriteDocx(Path.Combine(Src, "letter.docx"), "first", "second");
             string inner = Path.Combine(root, "inner.docx");
             WriteDocx(inner, "zipped");
-            using (var zip = ZipFile.Open(Path.Combine(Src, "a.zip"), ZipArchiveMode.Create))
+            using (var zip = ZipFile.Open(Path.Combine(Src, "a.ZIP"), ZipArchiveMode.Create))
             {
-                zip.CreateEntryFromFile(inner, "inner.docx");
+                zip.CreateEntryFromFile(inner, "inner.DOCX");
             }
             Assert.Equal("OK", Run(Src, Dst));
             Assert.Equal("héllo 中文", Text("notes.txt"));
